@@ -347,6 +347,8 @@ public class KioskWebView : Form
     {
         if (disposing)
         {
+            _globalMouseTimer?.Dispose();
+            _fabHideTimer?.Dispose();
             if (WebView?.CoreWebView2 != null)
             {
                 WebView.CoreWebView2.NavigationCompleted -= WebView_NavigationCompleted;

@@ -135,6 +135,9 @@ public class KioskTests
             Assert.Equal(1.0, View(kiosk).ZoomFactor);
             Assert.Equal("100%", label(kiosk));
             Assert.Equal("1", Saved("Zoom"));
+            for (var i = 0; i < 11; i++) Choose(kiosk, "Diminuir");
+            Assert.Equal(0.1, View(kiosk).ZoomFactor);
+            Assert.Equal("10%", label(kiosk));
         });
     }
 

@@ -26,8 +26,8 @@ public class FloatingActionButton : Control
         e.Graphics.FillEllipse(brush, circle);
 
         using var font = FontManager.GetIconFont(Height / 2f);
-        TextRenderer.DrawText(e.Graphics, MENU_ICON, font, circle, Color.White,
-            TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+        using var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+        e.Graphics.DrawString(MENU_ICON, font, Brushes.White, circle, format);
     }
 
     protected override void OnClick(EventArgs e)

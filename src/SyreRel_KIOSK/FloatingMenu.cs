@@ -41,9 +41,11 @@ public class FloatingMenu : UserControl
         var image = new Bitmap(32, 32);
         using (var graphics = Graphics.FromImage(image))
         using (var font = FontManager.GetIconFont(24))
+        using (var brush = new SolidBrush(Color.FromArgb(0, 15, 158)))
+        using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
         {
-            TextRenderer.DrawText(graphics, icon, font, new Rectangle(0, 0, 32, 32), Color.FromArgb(0, 15, 158),
-                Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            graphics.Clear(Color.White);
+            graphics.DrawString(icon, font, brush, new Rectangle(0, 0, 32, 32), format);
         }
 
         var button = new Button

@@ -172,7 +172,7 @@ public class KioskWebView : Form
 
         floatingMenu.ZoomOutRequested += (s, e) =>
         {
-            WebView.ZoomFactor -= 0.1;
+            WebView.ZoomFactor = Math.Max(0.1, WebView.ZoomFactor - 0.1);
             floatingMenu.UpdateZoomValue(WebView.ZoomFactor);
             _config.SetValue(CONFIG_SECTION, CONFIG_KEY_ZOOM, WebView.ZoomFactor.ToString());
             _config.Save();

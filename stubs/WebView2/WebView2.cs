@@ -25,6 +25,7 @@ public class WebView2 : Control, System.ComponentModel.ISupportInitialize
         get => _zoomFactor;
         set
         {
+            if (value <= 0) throw new ArgumentException("ZoomFactor must be greater than zero.", nameof(value));
             _zoomFactor = value;
             Invalidate();
         }

@@ -54,11 +54,14 @@ internal static class Kiosk
     {
         Exception? failure = null;
         var kiosk = new KioskWebView();
+        var context = new ApplicationContext(kiosk);
         var guard = new Timer { Interval = 20000 };
         guard.Tick += (_, _) =>
         {
-            failure = new TimeoutException();
+            if (!kiosk.IsDisposed) failure = new TimeoutException();
             Dialogs().ForEach(f => f.DialogResult = DialogResult.Cancel);
+            // O Mono perde o pedido de saída que envia à janela principal quando esta já foi destruída
+            context.MainForm = null;
             Application.Exit();
         };
         guard.Start();
@@ -68,7 +71,7 @@ internal static class Kiosk
             catch (Exception ex) { failure = ex; }
             kiosk.Close();
         };
-        Application.Run(kiosk);
+        Application.Run(context);
         guard.Dispose();
         Pending.ForEach(timer => timer.Dispose());
         if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();

@@ -179,9 +179,9 @@ public class KioskWebView : Form
         };
 
         // Ações existentes
-        floatingMenu.ConfigRequested += TopSlide_ConfigRequested;
+        floatingMenu.ConfigRequested += FloatingMenu_ConfigRequested;
         floatingMenu.RefreshRequested += (s, e) => WebView?.CoreWebView2?.Reload();
-        floatingMenu.ExitRequested += TopSlide_ExitRequested;
+        floatingMenu.ExitRequested += FloatingMenu_ExitRequested;
     }
 
     private async Task InitializeAsync()
@@ -302,7 +302,7 @@ public class KioskWebView : Form
                (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
     }
 
-    private void TopSlide_ConfigRequested(object? sender, EventArgs e)
+    private void FloatingMenu_ConfigRequested(object? sender, EventArgs e)
     {
         var url = PromptUserAndSaveUrl();
         if (!string.IsNullOrEmpty(url))
@@ -313,7 +313,7 @@ public class KioskWebView : Form
         }
     }
 
-    private void TopSlide_ExitRequested(object? sender, EventArgs e)
+    private void FloatingMenu_ExitRequested(object? sender, EventArgs e)
     {
         var result = MessageBox.Show("Tem certeza que deseja sair da aplicação?",
             "Confirmar Saída", MessageBoxButtons.YesNo, MessageBoxIcon.Question);

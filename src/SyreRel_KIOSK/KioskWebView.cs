@@ -178,7 +178,6 @@ public class KioskWebView : Form
             _config.Save();
         };
 
-        // Ações existentes
         floatingMenu.ConfigRequested += FloatingMenu_ConfigRequested;
         floatingMenu.RefreshRequested += (s, e) => WebView?.CoreWebView2?.Reload();
         floatingMenu.ExitRequested += FloatingMenu_ExitRequested;
@@ -245,7 +244,7 @@ public class KioskWebView : Form
         settings.AreDefaultContextMenusEnabled = false;
         settings.AreDevToolsEnabled = false;
         settings.IsStatusBarEnabled = false;
-        settings.IsZoomControlEnabled = true;  // ✅ zoom via CoreWebView2
+        settings.IsZoomControlEnabled = true;  // zoom via CoreWebView2
 
         // Bloqueia TODOS os atalhos
         settings.AreBrowserAcceleratorKeysEnabled = false;

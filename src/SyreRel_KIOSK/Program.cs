@@ -25,7 +25,7 @@ static class Program
                 MessageBoxButtons.OK,
                 MessageBoxIcon.Error);
 
-            // Log para diagnóstico (opcional mas recomendado)
+            // Log para diagnóstico
             LogCriticalError("Font initialization failed: " + error);
 
             return; // Fecha a aplicação

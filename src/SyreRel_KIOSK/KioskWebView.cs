@@ -108,14 +108,12 @@ public class KioskWebView : Form
 
     private void KioskWebView_MouseMove(object? sender, MouseEventArgs e)
     {
-        var point = new Point(e.X, e.Y);
-
         if (!floatingActionButton.Visible)
         {
             var expandedBounds = _fabHiddenBounds;
             expandedBounds.Inflate(50, 50);
 
-            if (expandedBounds.Contains(point))
+            if (expandedBounds.Contains(e.Location))
             {
                 ShowFab();
             }
@@ -129,9 +127,7 @@ public class KioskWebView : Form
 
     private void KioskWebView_MouseClick(object? sender, MouseEventArgs e)
     {
-        var point = new Point(e.X, e.Y);
-
-        if (!floatingActionButton.Visible && _fabHiddenBounds.Contains(point))
+        if (!floatingActionButton.Visible && _fabHiddenBounds.Contains(e.Location))
         {
             ShowFab();
         }
